@@ -106,9 +106,9 @@ namespace Drabetra
 
         private System.IO.Ports.SerialPort sp;
         private System.Windows.Forms.Timer timer1;
-        internal System.Windows.Forms.Label labelCyl;
+        private System.Windows.Forms.Label labelCyl;
         internal System.Windows.Forms.NumericUpDown numericUpDownCyl;
-        internal System.Windows.Forms.Label labelHP;
+        private System.Windows.Forms.Label labelHP;
         internal System.Windows.Forms.NumericUpDown numericUpDownHP;
         internal System.Windows.Forms.Button buttonSAutoTuningN;
         internal System.Windows.Forms.Button buttonATNextN;
