@@ -197,7 +197,8 @@ namespace ObriZo
 
         private void MakeSendPacket(byte[] buffer, ushort Lenght)
         {
-            byte[] sendBuff = new byte[522];
+            // Start, each byte and the checksum escaped at worst, end.
+            byte[] sendBuff = new byte[2 + 2 * Lenght + 2 + 1];
 
             ushort j = 2;
             byte b;
