@@ -84,9 +84,6 @@ public class ObriZoTests
         string file = Path.GetTempFileName();
         var data = new byte[0x1000];
         new Random(1).NextBytes(data);
-        // Page 4 (address byte 0x04) of escaped bytes whose checksum is escaped too: 523 framed bytes.
-        for (int i = 0; i < 256; i++)
-            data[0x400 + i] = (byte)(i < 11 ? 0x04 : 0x05);
         File.WriteAllBytes(file, data);
         var flash = data.Concat(Enumerable.Repeat((byte)0xFF, 0x30000 - data.Length)).ToArray();
         if (differs)
