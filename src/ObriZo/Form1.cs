@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace ObriZo
 {
-    public partial class Form1 : System.Windows.Forms.Form
+    public partial class Form1 : Form
     {
         // Tick counters of timer1 (100 ms); the command sets its own, its answer clears it.
         internal int TimeoutRD_VER, TimeoutER_FLASH, TimeoutRD_FLASH, TimeoutWT_FLASH;
@@ -148,8 +148,8 @@ namespace ObriZo
         private void RD_VER()
         {
             byte[] tmpBuff = new byte[2];
-            tmpBuff[0] = (byte)0;
-            tmpBuff[1] = (byte)0x02;
+            tmpBuff[0] = 0;
+            tmpBuff[1] = 0x02;
             MakeSendPacket(tmpBuff, 2);
             TimeoutRD_VER = 10;
         }
@@ -157,11 +157,11 @@ namespace ObriZo
         private void ER_FLASH()
         {
             byte[] tmpBuff = new byte[5];
-            tmpBuff[0] = (byte)0x03;
-            tmpBuff[1] = (byte)0x55;
-            tmpBuff[2] = (byte)0;
-            tmpBuff[3] = (byte)0;
-            tmpBuff[4] = (byte)0;
+            tmpBuff[0] = 0x03;
+            tmpBuff[1] = 0x55;
+            tmpBuff[2] = 0;
+            tmpBuff[3] = 0;
+            tmpBuff[4] = 0;
             MakeSendPacket(tmpBuff, 5);
             TimeoutER_FLASH = 35;
         }
@@ -169,8 +169,8 @@ namespace ObriZo
         private void RD_FLASH(uint PICAddress)
         {
             byte[] tmpBuff = new byte[5];
-            tmpBuff[0] = (byte)0x01;
-            tmpBuff[1] = (byte)0x40;
+            tmpBuff[0] = 0x01;
+            tmpBuff[1] = 0x40;
             // The 24-bit address goes out low byte first. For example, 0x012345 is sent as 0x45,
             // 0x23, 0x01.
             tmpBuff[2] = (byte)(PICAddress & 0xFF);
@@ -183,8 +183,8 @@ namespace ObriZo
         private void WT_FLASH(uint PICAddress)
         {
             byte[] tmpBuff = new byte[261];
-            tmpBuff[0] = (byte)0x02;
-            tmpBuff[1] = (byte)0x01;
+            tmpBuff[0] = 0x02;
+            tmpBuff[1] = 0x01;
             tmpBuff[2] = (byte)(PICAddress & 0xFF);
             tmpBuff[3] = (byte)((PICAddress & 0xFF00) / 0x100);
             tmpBuff[4] = (byte)((PICAddress & 0xFF0000) / 0x10000);
